@@ -1,0 +1,1 @@
+<%@ WebService Language="C#" CodeBehind="DictionaryService.asmx.cs" Class="VALRELIO.Services.Dictionary.Web.Services.DictionaryService" %>

@@ -1,0 +1,1 @@
+<%@ WebHandler Language="C#" CodeBehind="GetDictItem.ashx.cs" Class="VALRELIO.Services.Dictionary.Web.ajax.GetDictItem" %>
