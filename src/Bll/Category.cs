@@ -1,0 +1,26 @@
+using System;
+using System.Collections.Generic;
+using VALRELIO.Runtime.Ioc.Dictionary.Model;
+
+namespace VALRELIO.Services.Dictionary.Bll
+{
+    public static class Category
+    {
+        /// <summary>
+        /// 获取根类别
+        /// </summary>
+        public static List<CategoryInfo> GetRootCategoty()
+        {
+            return GetListCategotyByPID(0);
+        }
+
+        /// <summary>
+        /// 获取子类别
+        /// </summary>
+        public static List<CategoryInfo> GetListCategotyByPID(long parentId)
+        {
+            return SqlHelper.Query("SELECT ID, CatgName FROM Category WHERE ParentID = @p0 ORDER BY ID",
+                r => new CategoryInfo { ID = Convert.ToInt64(r["ID"]), CatgName = r["CatgName"] as string }, parentId);
+        }
+    }
+}
