@@ -60,10 +60,13 @@ namespace VALRELIO.Services.Lang
 
     public class DbResourceManager
     {
+        /// <summary>
+        /// The stored value ("" where it is empty), or null where none is stored.
+        /// </summary>
         public string GetResourceString(string domainId, string stringId, int langId)
         {
             return SqlHelper.Query("SELECT ResValue FROM LangResource WHERE LangResDomainID = @p0 AND StringID = @p1 AND LangID = @p2",
-                r => r[0] as string, domainId, stringId, langId).FirstOrDefault();
+                r => r[0] as string ?? "", domainId, stringId, langId).FirstOrDefault();
         }
 
         public bool Insert(ResourceStringInfo info)

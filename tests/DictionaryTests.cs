@@ -126,6 +126,9 @@ namespace VALRELIO.Services.Dictionary.Tests
             Assert.Contains("<AddDictionaryResult>true</AddDictionaryResult>", Import("Once"));
             Assert.Contains("<AddDictionaryResult>true</AddDictionaryResult>", Import("Once"));
             Assert.Equal(6L, Stored("Once"));
+            Save("Once", "Once", "[{'State':'edit','ID':" + Id("HR.Once.A") + ",'ItemKey':'A','DictItemGlobalCode':'HR.Once.A','ItemValue':{'EN':'Ay'},'ItemDesc':{}}]");
+            Assert.Contains("<AddDictionaryResult>true</AddDictionaryResult>", Import("Once", "zh-CN"));
+            Assert.Equal(9L, Stored("Once"));
         }
 
         [Fact]
