@@ -72,16 +72,19 @@ namespace VALRELIO.Services.Dictionary.Web.Services
                     logger.WriteTraceLog(LogLevel.Trace, m => m("添加字典多语言信息结果为{0}", addFlag));
                     if (Bll.Dictionary.GetSingleDictionaryInfoByGuid(dictGuid) == null)
                     {
-                        addFlag = Bll.Dictionary.Insert(dict);
+                        addFlag &= Bll.Dictionary.Insert(dict);
                     }
                     logger.WriteTraceLog(LogLevel.Trace, m => m("添加字典结果为{0}", addFlag));
                     if (studioDictionary.AllRootDataItem != null && studioDictionary.AllRootDataItem.Count > 0)
                     {
-                        addFlag = AddDictItem(dictGuid, studioDictionary.AllRootDataItem);
+                        addFlag &= AddDictItem(dictGuid, studioDictionary.AllRootDataItem);
                         logger.WriteTraceLog(LogLevel.Trace, m => m("添加字典数据项结果为{0}", addFlag));
                     }
-                    sco.Complete();
-                    logger.WriteTraceLog(LogLevel.Trace, "Studio调用数据字典服务成功");
+                    if (addFlag)
+                    {
+                        sco.Complete();
+                        logger.WriteTraceLog(LogLevel.Trace, "Studio调用数据字典服务成功");
+                    }
                     #endregion
                 }
                 catch (Exception ex)
@@ -123,7 +126,7 @@ namespace VALRELIO.Services.Dictionary.Web.Services
                         stringID,
                         info.LangID) == null)
                     {
-                        flag = LocalLangFactory.GetDbResourceManager().Insert(info);
+                        flag &= LocalLangFactory.GetDbResourceManager().Insert(info);
                     }
                 }
             }
@@ -153,12 +156,12 @@ namespace VALRELIO.Services.Dictionary.Web.Services
 
                     if (Bll.DictItem.GetSingleDictItemById(SQLUpdateType) == null)
                     {
-                        flag = Bll.DictItem.Insert(DataItem);
+                        flag &= Bll.DictItem.Insert(DataItem);
                     }
-                    flag = InserMultiLang(SQLUpdateType, DataItemDetial.MultiLangProperties);
+                    flag &= InserMultiLang(SQLUpdateType, DataItemDetial.MultiLangProperties);
                     if (DataItemDetial.AllRootSubDataItem != null && DataItemDetial.AllRootSubDataItem.Count > 0)
                     {
-                        flag = AddDictItem(dictGuid, DataItemDetial.AllRootSubDataItem, DataItem);
+                        flag &= AddDictItem(dictGuid, DataItemDetial.AllRootSubDataItem, DataItem);
                     }
                 }
             }
