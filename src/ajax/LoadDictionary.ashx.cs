@@ -51,6 +51,10 @@ namespace VALRELIO.Services.Dictionary.Web.ajax
                     }
                     
                 }
+                else
+                {
+                    context.Response.Write("{success:true,data:{}}");
+                }
             }
             else
             {
