@@ -24,8 +24,7 @@ namespace VALRELIO.Services.Dictionary.Web.Services
         [XmlInclude(typeof(LocalDictionary))]
         public LocalDictionary GetDictionaryByGuid(string guid)
         {
-            var dic = LocalDictionaryFactory.GetDictionary(guid) as LocalDictionary;
-            return dic;
+            return LocalDictionaryFactory.GetDictionary(guid);
         }
         [WebMethod]
         public List<CategoryInfo> GetAllRootCategories()
@@ -63,7 +62,6 @@ namespace VALRELIO.Services.Dictionary.Web.Services
                     dict.DictValueType = studioDictionary.DictValueType;
                     dict.DictAliasCode = studioDictionary.DictAliaskey;
 
-                    #region 
                     if (studioDictionary.DictGuidKey.Contains('.'))
                     {
                         dict.ModuleFullCode = studioDictionary.DictGuidKey.Split('.')[0];
@@ -85,7 +83,6 @@ namespace VALRELIO.Services.Dictionary.Web.Services
                         sco.Complete();
                         logger.WriteTraceLog(LogLevel.Trace, "Studio调用数据字典服务成功");
                     }
-                    #endregion
                 }
                 catch (Exception ex)
                 {
@@ -122,7 +119,7 @@ namespace VALRELIO.Services.Dictionary.Web.Services
                     info.ResDesc = detail.Desc ?? "";
                     info.DefaultValue = detail.DefaultValue ?? "";
                     info.DefaultDesc = detail.DefaultDesc ?? "";
-                    if (LocalLangFactory.GetDbResourceManager().GetResourceString("8631A8BB-205F-47A0-88D6-0E6E3A74FAEC",
+                    if (LocalLangFactory.GetDbResourceManager().GetResourceString(DictItem.GetDictionaryServiceLangResDomain(),
                         stringID,
                         info.LangID) == null)
                     {
@@ -149,7 +146,7 @@ namespace VALRELIO.Services.Dictionary.Web.Services
                 {
                     DictItemInfo DataItem = new DictItemInfo();
                     string SQLUpdateType = DataItemDetial.DictItemGuid;
-                    DataItem.ParentDictItemGlobalCode = object.Equals(parentDataItem, null) ? "" : parentDataItem.DictItemGlobalCode;
+                    DataItem.ParentDictItemGlobalCode = parentDataItem == null ? "" : parentDataItem.DictItemGlobalCode;
                     DataItem.DictItemGlobalCode = SQLUpdateType;
                     DataItem.DictGlobalCode = dictGuid;
                     DataItem.ItemKey =DataItemDetial.ItemKey;
