@@ -44,13 +44,13 @@ namespace VALRELIO.Services.Dictionary.Web.Services
             });
             StringReader studio = new StringReader(studioXmlInfo);
             XmlReaderSettings readerSettings = new XmlReaderSettings { DtdProcessing = DtdProcessing.Prohibit, XmlResolver = null };
-            XmlSerializer StudioSerialzer = new XmlSerializer(typeof(StudioDictionary));
+            XmlSerializer StudioSerializer = new XmlSerializer(typeof(StudioDictionary));
             StudioDictionary studioDictionary = null;
             using (TransactionScope sco = new TransactionScope())
             {
                 try
                 {
-                    studioDictionary = (StudioDictionary)StudioSerialzer.Deserialize(XmlReader.Create(studio, readerSettings));
+                    studioDictionary = (StudioDictionary)StudioSerializer.Deserialize(XmlReader.Create(studio, readerSettings));
                     
                     var dictGuid = studioDictionary.DictGuidKey;
 
@@ -66,7 +66,7 @@ namespace VALRELIO.Services.Dictionary.Web.Services
                     {
                         dict.ModuleFullCode = studioDictionary.DictGuidKey.Split('.')[0];
                     }
-                    addFlag = InserMultiLang(dictGuid, studioDictionary.MultiLangProperties);
+                    addFlag = InsertMultiLang(dictGuid, studioDictionary.MultiLangProperties);
                     logger.WriteTraceLog(LogLevel.Trace, m => m("添加字典多语言信息结果为{0}", addFlag));
                     if (Bll.Dictionary.GetSingleDictionaryInfoByGuid(dictGuid) == null)
                     {
@@ -100,7 +100,7 @@ namespace VALRELIO.Services.Dictionary.Web.Services
         /// </summary>
         /// <param name="stringID"></param>
         /// <param name="list"></param>
-        private bool InserMultiLang(string stringID, List<MultiLangInfo> list)
+        private bool InsertMultiLang(string stringID, List<MultiLangInfo> list)
         {
             bool flag = true;
             if (list != null && list.Count > 0)
@@ -142,23 +142,23 @@ namespace VALRELIO.Services.Dictionary.Web.Services
             bool flag = true;
             if (list != null && list.Count > 0)
             {
-                foreach (StudioDataItem DataItemDetial in list)
+                foreach (StudioDataItem DataItemDetail in list)
                 {
                     DictItemInfo DataItem = new DictItemInfo();
-                    string SQLUpdateType = DataItemDetial.DictItemGuid;
+                    string dictItemGuid = DataItemDetail.DictItemGuid;
                     DataItem.ParentDictItemGlobalCode = parentDataItem == null ? "" : parentDataItem.DictItemGlobalCode;
-                    DataItem.DictItemGlobalCode = SQLUpdateType;
+                    DataItem.DictItemGlobalCode = dictItemGuid;
                     DataItem.DictGlobalCode = dictGuid;
-                    DataItem.ItemKey =DataItemDetial.ItemKey;
+                    DataItem.ItemKey = DataItemDetail.ItemKey;
 
-                    if (Bll.DictItem.GetSingleDictItemById(SQLUpdateType) == null)
+                    if (Bll.DictItem.GetSingleDictItemById(dictItemGuid) == null)
                     {
                         flag &= Bll.DictItem.Insert(DataItem);
                     }
-                    flag &= InserMultiLang(SQLUpdateType, DataItemDetial.MultiLangProperties);
-                    if (DataItemDetial.AllRootSubDataItem != null && DataItemDetial.AllRootSubDataItem.Count > 0)
+                    flag &= InsertMultiLang(dictItemGuid, DataItemDetail.MultiLangProperties);
+                    if (DataItemDetail.AllRootSubDataItem != null && DataItemDetail.AllRootSubDataItem.Count > 0)
                     {
-                        flag &= AddDictItem(dictGuid, DataItemDetial.AllRootSubDataItem, DataItem);
+                        flag &= AddDictItem(dictGuid, DataItemDetail.AllRootSubDataItem, DataItem);
                     }
                 }
             }
