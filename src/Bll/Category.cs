@@ -9,15 +9,15 @@ namespace VALRELIO.Services.Dictionary.Bll
         /// <summary>
         /// 获取根类别
         /// </summary>
-        public static List<CategoryInfo> GetRootCategoty()
+        public static List<CategoryInfo> GetRootCategories()
         {
-            return GetListCategotyByPID(0);
+            return GetListCategoryByPID(0);
         }
 
         /// <summary>
         /// 获取子类别
         /// </summary>
-        public static List<CategoryInfo> GetListCategotyByPID(long parentId)
+        public static List<CategoryInfo> GetListCategoryByPID(long parentId)
         {
             return SqlHelper.Query("SELECT ID, CatgName FROM Category WHERE ParentID = @p0 ORDER BY ID",
                 r => new CategoryInfo { ID = Convert.ToInt64(r["ID"]), CatgName = r["CatgName"] as string }, parentId);

@@ -29,7 +29,7 @@ namespace VALRELIO.Services.Dictionary.Web.Services
         [WebMethod]
         public List<CategoryInfo> GetAllRootCategories()
         {
-            return Category.GetRootCategoty();
+            return Category.GetRootCategories();
         }
 
 

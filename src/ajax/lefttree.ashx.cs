@@ -23,7 +23,7 @@ namespace VALRELIO.Services.Dictionary.Web.ajax
             if (node == "root")
             {
                 //获取系统根类别															
-                List<CategoryInfo> rootList = Category.GetRootCategoty();
+                List<CategoryInfo> rootList = Category.GetRootCategories();
                 List<JsonTree> treeItemList = new List<JsonTree>();
                 //遍历List，将类别信息放在JsonList中返回
                 foreach (var item in rootList)
@@ -60,7 +60,7 @@ namespace VALRELIO.Services.Dictionary.Web.ajax
                     t.TypeID = "dict";
                     treeItemList.Add(t);
                 }
-                var catgList = Category.GetListCategotyByPID(System.Convert.ToInt64(node));
+                var catgList = Category.GetListCategoryByPID(System.Convert.ToInt64(node));
                 foreach (var item in catgList)
                 {
                     JsonTree t = new JsonTree();
