@@ -14,19 +14,19 @@ namespace VALRELIO.Services.Dictionary.Web.ajax
         public void ProcessRequest(HttpContext context)
         {
             context.Response.ContentType = "text/html";
-            string dictItems = context.Request.Form["id"];
+            string dictGuid = context.Request.Form["id"];
             List<MixedJsonDictionary> DictItemList = new List<MixedJsonDictionary>();
-            if (!string.IsNullOrEmpty(dictItems))
+            if (!string.IsNullOrEmpty(dictGuid))
             {
-                var itemList = DictItem.GetListDictItemByDictGid(dictItems, false);
+                var itemList = DictItem.GetListDictItemByDictGid(dictGuid, false);
                 foreach (var item in itemList)
                 {
                     MixedJsonDictionary ItemRow=new MixedJsonDictionary();
                     JsonMultiLang val=new JsonMultiLang();
                     JsonMultiLang desc=new JsonMultiLang();
 
-                    var multiDictItemLnag = DictItem.GetMultiLang(item.DictItemGlobalCode);
-                    foreach (var dictItemLang in multiDictItemLnag)
+                    var multiDictItemLang = DictItem.GetMultiLang(item.DictItemGlobalCode);
+                    foreach (var dictItemLang in multiDictItemLang)
                     {
                         if (dictItemLang.LangID == "9")
                         {

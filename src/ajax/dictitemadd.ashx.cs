@@ -28,8 +28,8 @@ namespace VALRELIO.Services.Dictionary.Web.ajax
                     List<MixedJsonDictionary> dictItemList = JSONHelper.DeserializeToObject<List<MixedJsonDictionary>>(DictItems);
                     JsonMultiLang multiLangValue = JSONHelper.DeserializeToObject<JsonMultiLang>(MultiLangValue);
                     JsonMultiLang multiLangDesc = JSONHelper.DeserializeToObject<JsonMultiLang>(MultiLangDesc);
-                    List<ResourceStringInfo> resValueMutliLang = new List<ResourceStringInfo>();
-                    resValueMutliLang.Add(new ResourceStringInfo()
+                    List<ResourceStringInfo> resValueMultiLang = new List<ResourceStringInfo>();
+                    resValueMultiLang.Add(new ResourceStringInfo()
                     {
                         LangResDomainID = DictItem.GetDictionaryServiceLangResDomain(),
                         StringID = DictGlobalCode,
@@ -37,7 +37,7 @@ namespace VALRELIO.Services.Dictionary.Web.ajax
                         ResValue = multiLangValue.EN.Trim(),
                         ResDesc = multiLangDesc.EN,
                     });
-                    resValueMutliLang.Add(new ResourceStringInfo()
+                    resValueMultiLang.Add(new ResourceStringInfo()
                      {
                          LangResDomainID = DictItem.GetDictionaryServiceLangResDomain(),
                          StringID = DictGlobalCode,
@@ -45,7 +45,7 @@ namespace VALRELIO.Services.Dictionary.Web.ajax
                          ResValue = multiLangValue.CN.Trim(),
                          ResDesc = multiLangDesc.CN,
                      });
-                    resValueMutliLang.Add(new ResourceStringInfo()
+                    resValueMultiLang.Add(new ResourceStringInfo()
                     {
                         LangResDomainID = DictItem.GetDictionaryServiceLangResDomain(),
                         StringID = DictGlobalCode,
@@ -53,7 +53,7 @@ namespace VALRELIO.Services.Dictionary.Web.ajax
                         ResValue = multiLangValue.TW.Trim(),
                         ResDesc = multiLangDesc.TW,
                     });
-                    LocalLangFactory.GetDbResourceManager().BatchUpdate(resValueMutliLang);
+                    LocalLangFactory.GetDbResourceManager().BatchUpdate(resValueMultiLang);
                     //根据数据删除，修改，指定数据项
                     foreach (MixedJsonDictionary dict in dictItemList)
                     {
