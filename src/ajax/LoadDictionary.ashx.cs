@@ -37,19 +37,16 @@ namespace VALRELIO.Services.Dictionary.Web.ajax
                             desc.CN = multiDictLang.Desc;
                         }
                     }
-                    {
-                        var rtnVal = new
-                            {
-                                catg=dict.ModuleFullCode,
-                                IsSystem = dict.IsSystem?"系统":"自定义",
-                                StopFlag = dict.StopFlag?"禁用":"启用",
-                                DictCode = dict.DictGlobalCode,
-                                DictName = val,
-                                DictDesc = desc
-                            };
-                        context.Response.Write(string.Format("{{success:true,data:{0}}}", JSONHelper.SerializeToJsonString(rtnVal)));
-                    }
-                    
+                    var rtnVal = new
+                        {
+                            catg=dict.ModuleFullCode,
+                            IsSystem = dict.IsSystem?"系统":"自定义",
+                            StopFlag = dict.StopFlag?"禁用":"启用",
+                            DictCode = dict.DictGlobalCode,
+                            DictName = val,
+                            DictDesc = desc
+                        };
+                    context.Response.Write(string.Format("{{success:true,data:{0}}}", JSONHelper.SerializeToJsonString(rtnVal)));
                 }
                 else
                 {
