@@ -7,7 +7,7 @@
 </head>
 <body>
     <form id="form1" runat="server">
-        <valrelio:ResourceManager ID="ff" runat="server" />
+        <valrelio:ResourceManager ID="resourceManager" runat="server" />
     </form>
 </body>
 </html>

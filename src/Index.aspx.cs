@@ -12,7 +12,7 @@ namespace VALRELIO.Services.Dictionary.Web
 {
     public partial class Index : System.Web.UI.Page
     {
-        protected VALRELIO.Runtime.WebControls.ResourceManager ff;
+        protected VALRELIO.Runtime.WebControls.ResourceManager resourceManager;
 
         protected void Page_Load(object sender, EventArgs e)
         {
